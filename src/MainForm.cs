@@ -192,7 +192,6 @@ namespace PomodoroPro
             _tray.Visible   = _settings.TrayEnabled;
             _configLbl.Text = $"テンプレート: {_config.Name}";
             UpdateToday();
-            UpdateDisplay();
         }
 
         private void OnClosing(object? s, FormClosingEventArgs e)
