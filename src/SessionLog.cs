@@ -7,7 +7,8 @@ namespace PomodoroPro
     {
         private static string LogPath => Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "pomodoro_log.json");
 
-        public static List<LogRecord> Load()
+        /// <param name="throwOnError">true なら読めないファイルを空とせず例外を投げる</param>
+        public static List<LogRecord> Load(bool throwOnError = false)
         {
             if (!File.Exists(LogPath))
                 return new List<LogRecord>();
@@ -18,10 +19,10 @@ namespace PomodoroPro
                 // empty list.
                 return JsonConvert.DeserializeObject<List<LogRecord>>(json) ?? new List<LogRecord>();
             }
-            catch
+            catch (Exception) when (!throwOnError)
             {
-                // An unreadable or malformed file is treated as empty, so the next Append
-                // overwrites it with only the new record.
+                // An unreadable or malformed file is treated as empty; Append leaves such a file
+                // as it is.
                 return new List<LogRecord>();
             }
         }
@@ -32,7 +33,9 @@ namespace PomodoroPro
         /// </summary>
         public static void Append(LogRecord record)
         {
-            var records = Load();
+            List<LogRecord> records;
+            try { records = Load(throwOnError: true); }
+            catch { return; } // 読めないファイルを新しい 1 件で上書きしない
             records.Add(record);
             Save(records);
         }

@@ -171,12 +171,12 @@ namespace PomodoroPro
 
             var tbVol = new TrackBar
             {
-                Minimum = 0, Maximum = 100, Value = (int)(soundVolume * 100),
+                Minimum = 0, Maximum = 100, Value = (int)Math.Round(soundVolume * 100),
                 Width = 145, Height = 30, TickFrequency = 10, Margin = new Padding(0),
             };
             _volumeLbl = new Label
             {
-                Text = $"{(int)(soundVolume * 100)}%", AutoSize = false, Width = 32,
+                Text = $"{(int)Math.Round(soundVolume * 100)}%", AutoSize = false, Width = 32,
                 TextAlign = ContentAlignment.MiddleLeft, ForeColor = _theme.Text,
                 Font = new Font("メイリオ", 9),
             };
@@ -190,12 +190,12 @@ namespace PomodoroPro
             // 透明度スライダー
             var tbOpa = new TrackBar
             {
-                Minimum = 30, Maximum = 100, Value = (int)(opacity * 100),
+                Minimum = 30, Maximum = 100, Value = (int)Math.Round(opacity * 100),
                 Width = 145, Height = 30, TickFrequency = 10, Margin = new Padding(0),
             };
             _opacityLbl = new Label
             {
-                Text = $"{(int)(opacity * 100)}%", AutoSize = false, Width = 32,
+                Text = $"{(int)Math.Round(opacity * 100)}%", AutoSize = false, Width = 32,
                 TextAlign = ContentAlignment.MiddleLeft, ForeColor = _theme.Text,
                 Font = new Font("メイリオ", 9),
             };

@@ -35,5 +35,9 @@ public class SessionLogTests
         File.WriteAllText(LogPath, "{not json");
         Assert.Empty(SessionLog.Load());
         Assert.Equal(0, SessionLog.CountToday());
+
+        // 読めないファイルは追記で上書きしない
+        Log("FOCUS", 0, 25);
+        Assert.Equal("{not json", File.ReadAllText(LogPath));
     }
 }
