@@ -169,7 +169,7 @@ namespace PomodoroPro
             volPanel.ColumnStyles.Add(new ColumnStyle(SizeType.Absolute, 150));
             volPanel.ColumnStyles.Add(new ColumnStyle(SizeType.Absolute, 36));
 
-            var tbVol = new TrackBar
+            _volumeBar = new TrackBar
             {
                 Minimum = 0, Maximum = 100, Value = (int)Math.Round(soundVolume * 100),
                 Width = 145, Height = 30, TickFrequency = 10, Margin = new Padding(0),
@@ -180,15 +180,14 @@ namespace PomodoroPro
                 TextAlign = ContentAlignment.MiddleLeft, ForeColor = _theme.Text,
                 Font = new Font("メイリオ", 9),
             };
-            _volumeBar = tbVol;
-            tbVol.ValueChanged += (_, _) => _volumeLbl.Text = $"{tbVol.Value}%";
+            _volumeBar.ValueChanged += (_, _) => _volumeLbl.Text = $"{_volumeBar.Value}%";
 
             volPanel.Controls.Add(MakeLabel("音量:"), 0, 0);
-            volPanel.Controls.Add(tbVol, 1, 0);
+            volPanel.Controls.Add(_volumeBar, 1, 0);
             volPanel.Controls.Add(_volumeLbl, 2, 0);
 
             // 透明度スライダー
-            var tbOpa = new TrackBar
+            _opacityBar = new TrackBar
             {
                 Minimum = 30, Maximum = 100, Value = (int)Math.Round(opacity * 100),
                 Width = 145, Height = 30, TickFrequency = 10, Margin = new Padding(0),
@@ -199,11 +198,10 @@ namespace PomodoroPro
                 TextAlign = ContentAlignment.MiddleLeft, ForeColor = _theme.Text,
                 Font = new Font("メイリオ", 9),
             };
-            _opacityBar = tbOpa;
-            tbOpa.ValueChanged += (_, _) => _opacityLbl.Text = $"{tbOpa.Value}%";
+            _opacityBar.ValueChanged += (_, _) => _opacityLbl.Text = $"{_opacityBar.Value}%";
 
             volPanel.Controls.Add(MakeLabel("透明度:"), 0, 1);
-            volPanel.Controls.Add(tbOpa, 1, 1);
+            volPanel.Controls.Add(_opacityBar, 1, 1);
             volPanel.Controls.Add(_opacityLbl, 2, 1);
             right.Controls.Add(volPanel);
 
